@@ -1,4 +1,3 @@
-using ZalviMex.Models.Extensions;
 using ZalviMex.Models.Reports;
 using Stimulsoft.Report.Dictionary;
 using System;

@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using ZalviMex.Models;
 using ZalviMex.Models.Reports;
 using ZalviMex.Viewer.Interfaces.Repositories;
-using ZalviMex.Viewer.Interfaces.Helpers;
 using ZalviMex.Infrastructure.FileResolve;
 using System.Data;
 

@@ -2,7 +2,6 @@ using ZalviMex.Viewer.Interfaces.InfrastructureServices;
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using ZalviMex.Models.DataSourceConfiguration;
 using ZalviMex.Viewer.Interfaces.Repositories;
 using System.Collections.Generic;
 using ZalviMex.Models.Reports;

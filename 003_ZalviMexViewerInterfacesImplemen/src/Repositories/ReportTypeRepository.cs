@@ -1,5 +1,6 @@
 using ZalviMex.Models;
 using ZalviMex.Models.ReportDefinitions;
+using ZalviMex.Designer.Interfaces.Repositories;
 using ZalviMex.Viewer.Interfaces.Repositories;
 using ZalviMex.Infrastructure.FileResolve;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Text;
 using ZalviMex.Models;
 using ZalviMex.Viewer.Interfaces.Repositories;
 using ZalviMex.Viewer.Interfaces.Services;
-using Microsoft.Runtime.CompilerServices;
 
 namespace ZalviMex.Viewer.Interfaces.Implement.Services
 {

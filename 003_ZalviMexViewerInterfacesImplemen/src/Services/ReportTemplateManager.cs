@@ -6,6 +6,7 @@ using ZalviMex.Mars.Models;
 using ZalviMex.Models;
 using ZalviMex.Models.ReportDefinitions;
 using ZalviMex.StiReportExtensions.Winform;
+using ZalviMex.Designer.Interfaces.Repositories;
 using ZalviMex.Viewer.Interfaces.Repositories;
 using ZalviMex.Viewer.Interfaces.Services;
 using Stimulsoft.Report;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ZalviMex.Models.ReportDefinitions;
+using ZalviMex.Designer.Interfaces.Repositories;
 using ZalviMex.Viewer.Interfaces.Repositories;
 using ZalviMex.Viewer.Interfaces.Services;
 

@@ -4,7 +4,6 @@ using Newtonsoft.Json.Converters;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Dynamic;
-using Stimulsoft.Report.Chart;
 
 namespace ZalviMex.Models.Settings.TableDesign.Base
 {

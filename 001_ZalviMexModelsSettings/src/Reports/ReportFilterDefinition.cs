@@ -1,0 +1,11 @@
+namespace ZalviMex.Models.Reports
+{
+    /// <summary>
+    /// 报表过滤器，按报表类型筛选报表定义
+    /// </summary>
+    public class ReportFilterDefinition
+    {
+        public string Name { get; set; }
+        public int ReportType { get; set; }
+    }
+}

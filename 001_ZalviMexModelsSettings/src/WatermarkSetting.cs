@@ -1,0 +1,10 @@
+namespace ZalviMex.Models.Settings
+{
+    /// <summary>
+    /// 水印设置
+    /// </summary>
+    public class WatermarkSetting
+    {
+        public string Text { get; set; }
+    }
+}
