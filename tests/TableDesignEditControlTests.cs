@@ -35,6 +35,14 @@ namespace ZalviMex.Tests
         private static object[] Column(DataGridView grid, string name) =>
             grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[name].Value).ToArray();
 
+        private static bool CanEdit(DataGridView grid, DataGridViewCell cell)
+        {
+            grid.CurrentCell = cell;
+            var editing = grid.BeginEdit(false);
+            grid.EndEdit();
+            return editing;
+        }
+
         [Fact]
         public void LoadsTheTreeAndWritesEditsBack()
         {
@@ -42,7 +50,7 @@ namespace ZalviMex.Tests
             {
                 var parent = (OutlookGridRow)grid.Rows[0];
                 Assert.Equal(new object[] { "金额", "单价", "数量" }, Column(grid, "Alias"));
-                Assert.Equal(new[] { parent, parent }, new[] { grid.Rows[1], grid.Rows[2] }.Select(r => ((OutlookGridRow)r).ParentNode));
+                Assert.All(new[] { 1, 2 }, i => Assert.Same(parent, ((OutlookGridRow)grid.Rows[i]).ParentNode));
                 Assert.Equal(new object[] { null, "两位小数", null }, Column(grid, "DecimalPlaces"));
                 Assert.Equal(new object[] { null, "80", null }, Column(grid, "WidthSet"));
                 Assert.True(grid.Rows[2].Cells["WidthSet"].ReadOnly);
@@ -60,13 +68,12 @@ namespace ZalviMex.Tests
                 var price = setting.Columns[1];
                 Assert.Equal((FutureHorizontalAlignment.Center, "含税", 90.0), (price.HorAlignment, price.Remark, price.WidthSet));
 
-                grid.CurrentCell = grid.Rows[2].Cells["DecimalPlaces"];
-                Assert.False(grid.BeginEdit(false));
+                Assert.Equal((false, true), (CanEdit(grid, grid.Rows[2].Cells["DecimalPlaces"]), CanEdit(grid, row.Cells["DecimalPlaces"])));
 
                 control.UsingScenes = Scenes.View;
-                Assert.Equal((false, false, false), (grid.Columns["IsNumber"].Visible, grid.Columns["WidthSet"].ReadOnly, grid.Columns["Remark"].ReadOnly));
+                Assert.Equal((false, true, true), (grid.Columns["IsNumber"].Visible, CanEdit(grid, row.Cells["WidthSet"]), CanEdit(grid, row.Cells["Remark"])));
                 control.UsingScenes = Scenes.Design;
-                Assert.Equal((true, true, true), (grid.Columns["IsNumber"].Visible, grid.Columns["WidthSet"].ReadOnly, grid.Columns["Remark"].ReadOnly));
+                Assert.Equal((true, false, false), (grid.Columns["IsNumber"].Visible, CanEdit(grid, row.Cells["WidthSet"]), CanEdit(grid, row.Cells["Remark"])));
             });
         }
 
@@ -79,11 +86,14 @@ namespace ZalviMex.Tests
                 var price = setting.Columns[1];
                 var quantity = setting.Columns[2];
                 var priceWidth = grid.Rows[1].Cells["WidthSet"];
+                priceWidth.Value = "90";
 
+                grid.Rows[1].Cells["Enable"].Value = false;
+                // A click's tick is committed once more when the cell loses focus.
                 grid.Rows[1].Cells["Enable"].Value = false;
                 Assert.Equal((0.0, false, null, true), (price.WidthSet, amount.Enable, priceWidth.Value, priceWidth.ReadOnly));
                 grid.Rows[1].Cells["Enable"].Value = true;
-                Assert.Equal((80.0, true, false), (price.WidthSet, amount.Enable, priceWidth.ReadOnly));
+                Assert.Equal((90.0, true, "90", false), (price.WidthSet, amount.Enable, priceWidth.Value, priceWidth.ReadOnly));
 
                 grid.Rows[2].Cells["Enable"].Value = true;
                 Assert.Equal((true, 50.0), (quantity.Enable, quantity.WidthSet));

@@ -9,6 +9,33 @@ namespace ComponentFactory.Krypton.Toolkit
     /// </summary>
     public class KryptonDataGridViewCheckBoxColumn : DataGridViewCheckBoxColumn
     {
+        public KryptonDataGridViewCheckBoxColumn()
+        {
+            CellTemplate = new KryptonDataGridViewCheckBoxCell();
+        }
+    }
+
+    /// <summary>
+    /// 复选框单元格：值保存为布尔值，值不变时不引发 CellValueChanged
+    /// </summary>
+    public class KryptonDataGridViewCheckBoxCell : DataGridViewCheckBoxCell
+    {
+        protected override bool SetValue(int rowIndex, object value)
+        {
+            // The check box is drawn and toggled only from a Boolean value, so a row filled with
+            // the text of a Boolean still shows its tick and a click still flips it.
+            if (value is string text && bool.TryParse(text, out var check))
+            {
+                value = check;
+            }
+            // Mono's grid reports every boxed Boolean as a change, and commits a clicked box once
+            // more when the cell loses focus; neither is a change of the tick.
+            if (Equals(Value, value))
+            {
+                return false;
+            }
+            return base.SetValue(rowIndex, value);
+        }
     }
 
     /// <summary>

@@ -153,10 +153,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
         public DataSet GetReportDataSync(string dataSourceName, string filterId, string script, IEnumerable<DataParameter> parameters, DataSet schema)
         {
             var dataSet = ReadSchem(schema);
-            // The returned task is not awaited, so the DataSet can be returned before the query
-            // has filled it.
-            ReportDataRepository.QueryAsync(dataSourceName, filterId, script, parameters,
-                 dataSet).ConfigureAwait(false);
+            ReportDataRepository.QuerySync(dataSourceName, filterId, script, parameters, dataSet);
 
             return dataSet;
         }

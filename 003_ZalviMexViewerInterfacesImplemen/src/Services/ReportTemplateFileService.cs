@@ -90,7 +90,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
             }
             // The result is relative to the root, without a leading separator, which is the form
             // the other methods expect.
-            return targetName.Replace(RootDirectory,string.Empty).Trim('\\');
+            return targetName.Replace(RootDirectory,string.Empty).Trim('\\', '/');
         }
 
         public async System.Threading.Tasks.Task<string> ReadContentAsync(string path)

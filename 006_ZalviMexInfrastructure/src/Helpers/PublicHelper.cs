@@ -144,7 +144,7 @@ namespace ZalviMex.Infrastructure.Helpers
                 string newPath = Path.Combine(dia.SelectedPath, Path.GetFileName(path));
                 if (Directory.Exists(newPath))
                 {
-                    var folderName = newPath.Substring(newPath.LastIndexOf('\\') + 1);
+                    var folderName = Path.GetFileName(newPath);
                     // Open files would make the delete below retry forever, so the user is told
                     // and asked to pick again.
                     if (newPath.IsDirUsing())
