@@ -5,6 +5,5 @@ namespace ZalviMex.Models.Settings
     /// </summary>
     public class WatermarkSetting
     {
-        public string Text { get; set; }
     }
 }

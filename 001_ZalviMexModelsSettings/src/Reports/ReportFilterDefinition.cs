@@ -5,7 +5,6 @@ namespace ZalviMex.Models.Reports
     /// </summary>
     public class ReportFilterDefinition
     {
-        public string Name { get; set; }
         public int ReportType { get; set; }
     }
 }
