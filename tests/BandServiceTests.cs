@@ -72,12 +72,13 @@ namespace ZalviMex.Tests
             Assert.Equal(new[] { "一", "二" }, entry.Value.Value.Select(t => t.Text));
             Assert.Equal("三", ((StiText)Assert.Single(get(rd.Id.ToString()))).Text);
             Assert.Null(get(string.Empty));
+            Assert.Null(get(Guid.NewGuid().ToString()));
         }
 
         [Fact]
         public void ViewTemplateKeepsDefinitionContentAndScript()
         {
-            Assert.Throws<ArgumentNullException>(() => new ZalviMexViewTemplate(null));
+            Assert.Equal("reportDefinition", Assert.Throws<ArgumentNullException>(() => new ZalviMexViewTemplate(null)).ParamName);
             var rd = new ReportDefinition { Name = "甲" };
             IReportViewTemplate view = new ZalviMexViewTemplate(rd);
             ((ZalviMexViewTemplate)view).LoadFromString(new ZalviMexDesignTemplate { DataHandleScript = "return data;" }.SaveToString());

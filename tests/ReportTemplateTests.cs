@@ -74,6 +74,7 @@ namespace ZalviMex.Tests
             Assert.Equal("不能使用系统预用目录名", Message(() => service.Update(other)));
             service.Delete(month);
             Assert.Null(service.Get(month.Id));
+            Assert.Equal(root.Id, new JsonFileResolver().Resolve<List<ReportDefinitionGroup>>(Path.Combine(AppEnvironment.WorkPath, "Update_ReportDefinitionGroups.conf")).Single().Id);
             service.SaveItems(new List<ReportDefinitionGroup> { root });
             Assert.Equal(root.Id, service.GetAll().Single().Id);
         }
@@ -146,6 +147,8 @@ namespace ZalviMex.Tests
             var shortcut = manager.Copy(month.Id, CopyOf(sales), true);
             Assert.Equal(sales.TemplatePath, shortcut.TemplatePath);
             Assert.Equal("该报表快捷方式已存在！", Message(() => manager.Copy(month.Id, CopyOf(sales), true)));
+            manager.Update(shortcut.Id, Input("销售快捷"));
+            Assert.Equal("销售", manager.Get(sales.Id).ReportName);
             manager.Delete(shortcut);
             Assert.True(File.Exists(files.GetFullPath(sales.TemplatePath)));
             manager.Delete(sales);

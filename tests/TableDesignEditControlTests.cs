@@ -69,6 +69,7 @@ namespace ZalviMex.Tests
                 Assert.Equal((FutureHorizontalAlignment.Center, "含税", 90.0), (price.HorAlignment, price.Remark, price.WidthSet));
 
                 Assert.Equal((false, true), (CanEdit(grid, grid.Rows[2].Cells["DecimalPlaces"]), CanEdit(grid, row.Cells["DecimalPlaces"])));
+                Assert.False(CanEdit(grid, row.Cells["WidthSet"]));
 
                 control.UsingScenes = Scenes.View;
                 Assert.Equal((false, true, true), (grid.Columns["IsNumber"].Visible, CanEdit(grid, row.Cells["WidthSet"]), CanEdit(grid, row.Cells["Remark"])));
@@ -87,13 +88,14 @@ namespace ZalviMex.Tests
                 var quantity = setting.Columns[2];
                 var priceWidth = grid.Rows[1].Cells["WidthSet"];
                 priceWidth.Value = "90";
+                priceWidth.Value = "abc";
 
                 grid.Rows[1].Cells["Enable"].Value = false;
                 // A click's tick is committed once more when the cell loses focus.
                 grid.Rows[1].Cells["Enable"].Value = false;
                 Assert.Equal((0.0, false, null, true), (price.WidthSet, amount.Enable, priceWidth.Value, priceWidth.ReadOnly));
                 grid.Rows[1].Cells["Enable"].Value = true;
-                Assert.Equal((90.0, true, "90", false), (price.WidthSet, amount.Enable, priceWidth.Value, priceWidth.ReadOnly));
+                Assert.Equal((90.0, true, 90m, false), (price.WidthSet, amount.Enable, priceWidth.Value, priceWidth.ReadOnly));
 
                 grid.Rows[2].Cells["Enable"].Value = true;
                 Assert.Equal((true, 50.0), (quantity.Enable, quantity.WidthSet));

@@ -18,9 +18,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement
         {
             if (reportDefinition == null)
             {
-                // The parameter name given to the exception does not match the constructor
-                // argument, so the exception message names "pointer".
-                throw new ArgumentNullException("pointer");
+                throw new ArgumentNullException("reportDefinition");
             }
 
             _reportDefinition = reportDefinition;

@@ -1,5 +1,7 @@
 // Stand-in for the Krypton Toolkit's DataGridView column types (library not available): plain
-// WinForms columns that keep the few settings the table design grid gives them.
+// WinForms columns that keep the few settings the table design grid gives them; the number
+// column takes only numbers, as the real one does.
+using System;
 using System.Windows.Forms;
 
 namespace ComponentFactory.Krypton.Toolkit
@@ -58,6 +60,11 @@ namespace ComponentFactory.Krypton.Toolkit
     /// </summary>
     public class KryptonDataGridViewNumericUpDownColumn : DataGridViewTextBoxColumn
     {
+        public KryptonDataGridViewNumericUpDownColumn()
+        {
+            CellTemplate = new KryptonDataGridViewNumericUpDownCell();
+        }
+
         public int DecimalPlaces { get; set; }
 
         public decimal Minimum { get; set; }
@@ -68,6 +75,26 @@ namespace ComponentFactory.Krypton.Toolkit
             column.DecimalPlaces = DecimalPlaces;
             column.Minimum = Minimum;
             return column;
+        }
+    }
+
+    /// <summary>
+    /// 数值单元格：只收数字，不低于列的 Minimum，按列的 DecimalPlaces 舍入；其他文本不改变原值
+    /// </summary>
+    public class KryptonDataGridViewNumericUpDownCell : DataGridViewTextBoxCell
+    {
+        protected override bool SetValue(int rowIndex, object value)
+        {
+            var column = OwningColumn as KryptonDataGridViewNumericUpDownColumn;
+            if (value != null && column != null)
+            {
+                if (!decimal.TryParse(Convert.ToString(value), out var number))
+                {
+                    return false;
+                }
+                value = Math.Round(Math.Max(number, column.Minimum), column.DecimalPlaces);
+            }
+            return base.SetValue(rowIndex, value);
         }
     }
 

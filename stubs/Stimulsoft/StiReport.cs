@@ -183,13 +183,13 @@ namespace Stimulsoft.Report
 
         /// <summary>
         /// Properties that a type converter turns into text and back (text, numbers, enums, colours,
-        /// fonts) are saved; collections and references are not.
+        /// fonts) and string arrays are saved; other collections and references are not.
         /// </summary>
         private static IEnumerable<PropertyDescriptor> PlainProperties(object obj)
         {
             return TypeDescriptor.GetProperties(obj).Cast<PropertyDescriptor>()
-                .Where(p => !p.IsReadOnly && !p.PropertyType.IsArray
-                    && p.Converter.CanConvertTo(typeof(string)) && p.Converter.CanConvertFrom(typeof(string)));
+                .Where(p => !p.IsReadOnly && (p.PropertyType == typeof(string[]) || (!p.PropertyType.IsArray
+                    && p.Converter.CanConvertTo(typeof(string)) && p.Converter.CanConvertFrom(typeof(string)))));
         }
 
         private static void WriteValues(XElement element, object obj)
@@ -197,7 +197,12 @@ namespace Stimulsoft.Report
             foreach (var p in PlainProperties(obj))
             {
                 var value = p.GetValue(obj);
-                if (value != null)
+                var items = value as string[];
+                if (items != null)
+                {
+                    element.Add(new XElement(p.Name, items.Select(x => new XElement("Item", x))));
+                }
+                else if (value != null)
                 {
                     element.Add(new XElement(p.Name, p.Converter.ConvertToString(null, CultureInfo.InvariantCulture, value)));
                 }
@@ -213,7 +218,11 @@ namespace Stimulsoft.Report
             foreach (var p in PlainProperties(obj))
             {
                 var value = element.Element(p.Name);
-                if (value != null)
+                if (value != null && p.PropertyType == typeof(string[]))
+                {
+                    p.SetValue(obj, value.Elements("Item").Select(x => x.Value).ToArray());
+                }
+                else if (value != null)
                 {
                     p.SetValue(obj, p.Converter.ConvertFromString(null, CultureInfo.InvariantCulture, value.Value));
                 }

@@ -37,6 +37,7 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
 
             CreateCellWriteMap();
             SetupTreeGridView();
+            UsingScenes = Scenes.Design;
 
             //绑定事件
             futureTreeGridView1.CellValueChanged += FutureTreeGridView1_CellValueChanged;

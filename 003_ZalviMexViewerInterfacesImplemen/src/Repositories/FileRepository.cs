@@ -150,9 +150,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Repositories
         private void DeleteInUserDir(Guid id)
         {
             var count = UpdateItems.RemoveAll(x => x.Id == id);
-            // Saves into the UserData subfolder, while ResolveUpdate reads from the work path
-            // root.
-            var path = System.IO.Path.Combine(AppEnvironment.WorkPath, @"UserData", UpdateFileName);
+            var path = System.IO.Path.Combine(AppEnvironment.WorkPath, UpdateFileName);
             if (count > 0)
             {
                 FileResolver.Save(path, UpdateItems);

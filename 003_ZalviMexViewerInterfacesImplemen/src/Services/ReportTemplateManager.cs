@@ -158,11 +158,9 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
 
         public StiReport Get(Guid id)
         {
-            // A Guid's string form is never empty, so this check never returns; a missing
-            // definition fails at rd.TemplatePath.
-            if (string.IsNullOrEmpty(id.ToString()))
-                return null;
             var rd = DefinitionService.Get(id);
+            if (rd == null)
+                return null;
             string fileName = System.IO.Path.Combine(AppEnvironment.WorkPath, "ReportTemplates", rd.TemplatePath);
             var rpt = new StiReport();
             rpt.Load(fileName);
@@ -203,8 +201,9 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
             // The definition is updated before the old file is deleted, so it never points at a
             // missing file.
             DefinitionService.Update(id, newPath, inputModel.Definition);
-            // Deletes only after the content is saved under a different path.
-            if (newPath != oldPath)
+            // Deletes only after the content is saved under a different path; a shortcut shares
+            // its source's file, so only real reports delete it.
+            if (newPath != oldPath && !rd.IsShortcut)
                 FileService.Delete(oldPath);
         }
 

@@ -38,9 +38,9 @@ namespace ZalviMex.Infrastructure.Helpers
 
         public static Object Deserialize(String json, Type type)
         {
-            // Null or empty input returns null; this overload passes no settings to Json.NET.
+            // Null or empty input returns null instead of throwing.
             if (!String.IsNullOrEmpty(json))
-                return JsonConvert.DeserializeObject(json, type);
+                return JsonConvert.DeserializeObject(json, type, JsSettings);
             return null;
         }
 
