@@ -88,7 +88,12 @@ namespace ZalviMex.Tests
                 var quantity = setting.Columns[2];
                 var priceWidth = grid.Rows[1].Cells["WidthSet"];
                 priceWidth.Value = "90";
-                priceWidth.Value = "abc";
+                control.UsingScenes = Scenes.View;
+                grid.CurrentCell = priceWidth;
+                grid.BeginEdit(false);
+                grid.EditingControl.Text = "abc";
+                grid.EndEdit();
+                Assert.Equal((false, 90m), (grid.IsCurrentCellInEditMode, priceWidth.Value));
 
                 grid.Rows[1].Cells["Enable"].Value = false;
                 // A click's tick is committed once more when the cell loses focus.

@@ -2,6 +2,7 @@
 // WinForms columns that keep the few settings the table design grid gives them; the number
 // column takes only numbers, as the real one does.
 using System;
+using System.ComponentModel;
 using System.Windows.Forms;
 
 namespace ComponentFactory.Krypton.Toolkit
@@ -83,6 +84,12 @@ namespace ComponentFactory.Krypton.Toolkit
     /// </summary>
     public class KryptonDataGridViewNumericUpDownCell : DataGridViewTextBoxCell
     {
+        public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle,
+            TypeConverter formattedValueTypeConverter, TypeConverter valueTypeConverter)
+        {
+            return decimal.TryParse(Convert.ToString(formattedValue), out var number) ? number : Value;
+        }
+
         protected override bool SetValue(int rowIndex, object value)
         {
             var column = OwningColumn as KryptonDataGridViewNumericUpDownColumn;
