@@ -188,7 +188,8 @@ namespace ZalviMex.Infrastructure.Helpers
             try
             {
                 // LongRunning keeps file writes off the regular thread-pool workers.
-                Task backgroundCacheTask = Task.Factory.StartNew(DoLog, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+                // Unwrap waits for DoLog's own task too, so a failed write reaches the catch below.
+                Task backgroundCacheTask = Task.Factory.StartNew(DoLog, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default).Unwrap();
                 await backgroundCacheTask;
             }
             catch (Exception ex)

@@ -8,7 +8,7 @@ namespace ZalviMex.Infrastructure.Helpers
 {
     public static class PublicHelper
     {
-        public static void DelDirectory(this string srcPath)
+        public static void DelDirectory(this string srcPath, int retries = 10)
         {
             try
             {
@@ -40,13 +40,12 @@ namespace ZalviMex.Infrastructure.Helpers
                 // something was added meanwhile, which lands in the retry below.
                 dir.Delete();
             }
-            catch (Exception)
+            catch (Exception) when (retries > 0)
             {
                 // Any failure, such as a locked file, waits 200 ms and starts the whole delete
-                // over; there is no retry limit, so a file that stays locked keeps this recursing
-                // until the stack overflows.
+                // over, at most ten times; the last failure is thrown to the caller.
                 Thread.Sleep(200);
-                DelDirectory(srcPath);
+                DelDirectory(srcPath, retries - 1);
             }
             
 
@@ -145,8 +144,8 @@ namespace ZalviMex.Infrastructure.Helpers
                 if (Directory.Exists(newPath))
                 {
                     var folderName = Path.GetFileName(newPath);
-                    // Open files would make the delete below retry forever, so the user is told
-                    // and asked to pick again.
+                    // Open files would make the delete below fail after its retries, so the user is
+                    // told and asked to pick again.
                     if (newPath.IsDirUsing())
                     {
                         MessageBox.Show("目标文件夹\"" + folderName + "\"中有文件正在使用,请关闭后重试");
