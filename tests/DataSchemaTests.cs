@@ -69,6 +69,24 @@ namespace ZalviMex.Tests
         }
 
         [Fact]
+        public void KeysToLaterTablesShortRowsAndNumberCellsAreRead()
+        {
+            var path = Path.Combine(work, "forward.xlsx");
+            TestWorkbook.Write(path,
+                new[] { "一、业务" },
+                new[] { "1、Order（订单）" },
+                new[] { "1", "Id", "主键", "integer", "", "是" },
+                new[] { "2", "CustomerId", "客户", "integer" },
+                new[] { "3", "Y2024", "2024", "数值类型2" },
+                new[] { "2、Customer（客户）" },
+                new[] { "1", "Id", "主键", "integer", "", "是" });
+            Assert.Empty(service.Import(path));
+            var schema = service.GetSchema("Mars");
+            Assert.Equal("FK_Order_Customer", Assert.Single(schema.Relations.Cast<DataRelation>()).RelationName);
+            Assert.Equal(new[] { "Id", "CustomerId", "Y2024" }, schema.Tables["Order"].Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+        }
+
+        [Fact]
         public void EachGeneratedRowPointsAtItsOwnParent()
         {
             var path = Path.Combine(work, "three.xlsx");

@@ -2,6 +2,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Components;
 using Xunit;
@@ -29,7 +30,7 @@ namespace ZalviMex.Tests
         {
             AppEnvironment.WorkPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
             MarsAppEnvironment.Role = Role.财务;
-            Forget("_template", "_componentStyles");
+            Forget("_template", "_templateHandled", "_componentStyles");
             if (schema)
             {
                 Assert.Empty(AppContext.CURRENT.Get<IDataSchemaService>().Import(TestWorkbook.CustomerOrder(AppEnvironment.WorkPath)));
@@ -79,7 +80,7 @@ namespace ZalviMex.Tests
             Assert.All(report.Pages, p => Assert.Equal(StiPageOrientation.Landscape, p.Orientation));
 
             // A later start loads the saved file: the styles come from it.
-            Forget("_template");
+            Forget("_template", "_templateHandled");
             var loaded = (ZalviMexDesignTemplate)Defaults.Get();
             Assert.Contains(loaded.Dictionary.DataSources, d => d.Name == "Customer");
             var styles = StyleResolver.Resolve(loaded);
@@ -88,6 +89,40 @@ namespace ZalviMex.Tests
             var text = new StiText();
             styles[StyleResolver.GenerateComponentStyleName(text)].InnerStyle.SetStyleToComponent(text);
             Assert.Equal(14, text.Font.Size);
+        }
+
+        [Fact]
+        public async Task AGetWhileTheTemplateIsHandledWaitsForTheHandledTemplate()
+        {
+            NewWorkFolder(true);
+            Defaults.Get();
+            Forget("_template", "_templateHandled");
+            var handler = new SlowHandler();
+            var service = new DefaultTemplateService { TemplateHandler = handler };
+            handler.Other = () => service.Get();
+            Assert.Equal("已处理", ((ZalviMexDesignTemplate)service.Get()).ReportAlias);
+            Assert.Equal("已处理", ((ZalviMexDesignTemplate)await handler.Read).ReportAlias);
+            Forget("_template", "_templateHandled");
+        }
+
+        /// <summary>
+        /// Starts another Get while it is still handling the template.
+        /// </summary>
+        class SlowHandler : ITemplateHandler
+        {
+            public System.Func<IReportDesignTemplate> Other;
+            public Task<IReportDesignTemplate> Read;
+
+            public void Handle(IReportDesignTemplate template, TemplateHandleStep steps)
+            {
+                Read = Task.Run(Other);
+                Read.Wait(500);
+                ((ZalviMexDesignTemplate)template).ReportAlias = "已处理";
+            }
+
+            public void Unhandle(IReportDesignTemplate template)
+            {
+            }
         }
 
         static void Forget(params string[] fields)

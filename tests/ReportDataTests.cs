@@ -116,9 +116,7 @@ namespace ZalviMex.Tests
         {
             await Query(filterId);
             provider.Dispose();
-            // One source at a time: ReportSmallDataCache.Get walks its list unlocked, so two parallel hits can miss.
-            Assert.Equal(4, (await Query(filterId, "Order")).Tables["Order"].Rows.Count);
-            Assert.Single((await Query(filterId, "Customer")).Tables["Customer"].Rows);
+            AssertCustomerOrders(await Query(filterId));
             await Assert.ThrowsAsync<WebException>(() => Query(filterId + "x"));
             Assert.Throws<Exception>(() => service.GetReportDataSync(names, filterId + "y", parameters, schema));
         }
@@ -147,6 +145,26 @@ namespace ZalviMex.Tests
         }
 
         [Fact]
+        public async Task ParallelReadsFindEveryCachedItem()
+        {
+            cache.ReFresh();
+            var keys = Enumerable.Range(0, 500).Select(i => i.ToString()).ToList();
+            foreach (var key in keys)
+            {
+                await cache.CacheAsync(key, filterId, parameters, new MemoryStream(new byte[1]));
+            }
+            var misses = 0;
+            Parallel.For(0, 200000, i =>
+            {
+                if (cache.GetSync(keys[i % keys.Count], filterId, parameters) == null)
+                {
+                    Interlocked.Increment(ref misses);
+                }
+            });
+            Assert.Equal(0, misses);
+        }
+
+        [Fact]
         public async Task BadValueIsLoggedGoodDataIsNot()
         {
             await Query(filterId);
@@ -163,6 +181,9 @@ namespace ZalviMex.Tests
             AssertCustomerOrders(service.GetReportDataSync(names, filterId, parameters, schema));
             AssertCustomerOrders(service.GetReportDataSync("Mars", filterId, "select", parameters, schema));
             AssertCustomerOrders(await service.GetReportDataAsync("Mars", filterId + "a", "select", parameters, schema));
+            // Another script for the same source, filter and parameters is not answered from the first one's cache.
+            Edit(d => d.Root.Element("Customer"), c => c.SetAttributeValue("Name", "新"));
+            Assert.Equal("新", service.GetReportDataSync("Mars", filterId, "select Name", parameters, schema).Tables["Customer"].Rows[0]["Name"]);
             var body = HttpRequestHelper.PostSync(MarsAppEnvironment.DataProviderPath, new ReportDataRequest { DataSourceName = "Order", Parameters = parameters });
             Assert.Equal(4, XDocument.Load(body).Root.Elements("Order").Count());
         }

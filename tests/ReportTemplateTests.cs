@@ -70,6 +70,7 @@ namespace ZalviMex.Tests
             quarter.SortCode = "000";
             service.Update(quarter);
             Assert.Equal("季度报表", service.GetAll().First().DisplayName);
+            MarsAppEnvironment.Role = Role.Unknown;
             other.DisplayName = "表眉";
             Assert.Equal("不能使用系统预用目录名", Message(() => service.Update(other)));
             service.Delete(month);

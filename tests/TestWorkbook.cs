@@ -11,7 +11,8 @@ namespace ZalviMex.Tests
     internal static class TestWorkbook
     {
         /// <summary>
-        /// A cell that parses as an int is written as a number, null as a cell without a value.
+        /// A cell that parses as an int is written as a number without a data type, as Excel writes
+        /// it, null as a cell without a value.
         /// </summary>
         public static void Write(string path, params string[][] rows)
         {
@@ -38,7 +39,6 @@ namespace ZalviMex.Tests
                         }
                         if (int.TryParse(value, out _))
                         {
-                            cell.DataType = CellValues.Number;
                             cell.CellValue = new CellValue(value);
                             continue;
                         }

@@ -98,10 +98,8 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Helpers
                         }
                         else
                         {
-                            // No continue here. The missing value still goes to the type validator
-                            // as null, so a required non-string column gets a second message as
-                            // well.
                             messages.Add($"第{index}行数据：必须提供{c.ColumnName}属性");
+                            continue;
                         }
                     }
                     // Column types without a validator are accepted as they are.

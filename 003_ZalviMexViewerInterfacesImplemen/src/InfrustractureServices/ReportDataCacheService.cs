@@ -198,7 +198,13 @@ namespace ZalviMex.Viewer.Interfaces.Implement.InfrustractureServices
             using (var subStream = new FileStream(Path.Combine(_currentDir, key + ".rptdata"), FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 buffer = new byte[subStream.Length];
-                await subStream.ReadAsync(buffer, 0, buffer.Length).ConfigureAwait(false);
+                // A read may return fewer bytes than asked for, so it is repeated until the buffer
+                // is full or the file ends.
+                int read = 0, count;
+                while (read < buffer.Length && (count = await subStream.ReadAsync(buffer, read, buffer.Length - read).ConfigureAwait(false)) > 0)
+                {
+                    read += count;
+                }
             }
 
             return new MemoryStream(buffer, 0, buffer.Length, false, true);
@@ -211,7 +217,11 @@ namespace ZalviMex.Viewer.Interfaces.Implement.InfrustractureServices
             using (var subStream = new FileStream(Path.Combine(_currentDir, key + ".rptdata"), FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 var buffer = new byte[subStream.Length];
-                subStream.Read(buffer, 0, buffer.Length);
+                int read = 0, count;
+                while (read < buffer.Length && (count = subStream.Read(buffer, read, buffer.Length - read)) > 0)
+                {
+                    read += count;
+                }
                 result = new MemoryStream(buffer, 0, buffer.Length, false, true);
             }
             return result;

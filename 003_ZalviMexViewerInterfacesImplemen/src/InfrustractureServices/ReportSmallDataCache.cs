@@ -53,22 +53,20 @@ namespace ZalviMex.Viewer.Interfaces.Implement.InfrustractureServices
 
         public byte[] Get(string key)
         {
-            // The list is searched without holding the lock, so a concurrent Cache or ResetCache
-            // can change it during the walk.
-            var valueNode = _cachedItems.First;
-            while (valueNode != null)
-            {
-                if (valueNode.Value.Key == key) { break; }
-                valueNode = valueNode.Next;
-            }
-            if (valueNode == null) { return null; }
             lock (_lock)
             {
+                var valueNode = _cachedItems.First;
+                while (valueNode != null)
+                {
+                    if (valueNode.Value.Key == key) { break; }
+                    valueNode = valueNode.Next;
+                }
+                if (valueNode == null) { return null; }
                 // Moving the hit to the end makes it the last to be evicted.
                 _cachedItems.Remove(valueNode);
                 _cachedItems.AddLast(valueNode);
+                return valueNode.Value.Content;
             }
-            return valueNode.Value.Content;
         }
 
         void ResetCache()

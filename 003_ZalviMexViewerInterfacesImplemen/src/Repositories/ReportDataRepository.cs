@@ -55,13 +55,13 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Repositories
         }
 
         /// <summary>
-        /// This overload takes no semaphore and does no validation, and its cache key leaves out
-        /// script, so two scripts with the same source, filter and parameters share one cache
-        /// entry.
+        /// This overload takes no semaphore and does no validation. Its cache key joins the script's
+        /// hash to the filter id, so each script has its own cache entry.
         /// </summary>
         public async Task QueryAsync(string dataSourceName, string filterId, string script, IEnumerable<DataParameter> parameters, DataSet dataContainer)
         {
-            var stream = await CacheService.GetAsync(dataSourceName, filterId, parameters).ConfigureAwait(false);
+            var cacheFilterId = string.Format("{0}.{1}", filterId, script?.GetHashCode());
+            var stream = await CacheService.GetAsync(dataSourceName, cacheFilterId, parameters).ConfigureAwait(false);
             var needCache = stream == null;
             if (stream == null)
             {
@@ -73,7 +73,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Repositories
             stream.Dispose();
             if (needCache)
             {
-                var task2 = CacheService.CacheAsync(dataSourceName, filterId, parameters, stream).ConfigureAwait(false);
+                var task2 = CacheService.CacheAsync(dataSourceName, cacheFilterId, parameters, stream).ConfigureAwait(false);
             }
         }
 
@@ -101,7 +101,8 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Repositories
 
         public void QuerySync(string dataSourceName, string filterId, string script, IEnumerable<DataParameter> parameters, DataSet dataContainer)
         {
-            MemoryStream stream = CacheService.GetSync(dataSourceName, filterId, parameters);
+            var cacheFilterId = string.Format("{0}.{1}", filterId, script?.GetHashCode());
+            MemoryStream stream = CacheService.GetSync(dataSourceName, cacheFilterId, parameters);
             var needCache = stream == null;
             if (stream == null)
             {
@@ -113,7 +114,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Repositories
             stream.Dispose();
             if (needCache)
             {
-                CacheService.CacheAsync(dataSourceName, filterId, parameters, stream).ConfigureAwait(false);
+                CacheService.CacheAsync(dataSourceName, cacheFilterId, parameters, stream).ConfigureAwait(false);
             }
         }
     }

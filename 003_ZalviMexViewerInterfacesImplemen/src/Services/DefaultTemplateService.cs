@@ -59,13 +59,15 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
             }
 
             var styleName = StyleResolver.GenerateComponentStyleName(component);
-            if (!ComponentStyles.ContainsKey(styleName))
+            // Read once, so a Set that clears the styles cannot come between the check and the
+            // lookup.
+            var componentStyles = ComponentStyles;
+            if (!componentStyles.ContainsKey(styleName))
             {
                 return;
             }
 
-            // The key was checked just above, so this lookup finds the style.
-            var style = ComponentStyles?[styleName];
+            var style = componentStyles[styleName];
             style.InnerStyle.SetStyleToComponent(component);
             // Style values are copied onto the component and the named style reference is cleared,
             // so the component does not depend on the style.
@@ -93,11 +95,16 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
         }
 
         static ZalviMexDesignTemplate _template = null;
+        /// <summary>
+        /// Set only once _template is loaded and handled; until then every reader takes the lock
+        /// and waits for the thread that is loading it.
+        /// </summary>
+        static volatile bool _templateHandled;
         private ZalviMexDesignTemplate Template
         {
             get
             {
-                if (_template == null)
+                if (!_templateHandled)
                 {
                     lock (_lock)
                     {
@@ -123,6 +130,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
                             // Handling is applied to the cached instance. Set stores a clone
                             // before Unhandle, so the saved file holds the unhandled form.
                             TemplateHandler.Handle(_template, TemplateHandleStep.AfterLoad);
+                            _templateHandled = true;
                         }
                     }
                 }

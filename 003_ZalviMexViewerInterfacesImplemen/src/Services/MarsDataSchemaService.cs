@@ -146,9 +146,6 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
                             this.ResolveCategory(row, sharedContents, messages));
                         break;
                     case RowType.DataTable:
-                        // 解析数据表之间的外键关系
-                        if (currentTable != null)
-                            this.ResolveDataRelations(dictionary, currentTable, messages);
                         // 解析数据表信息
                         currentTable = this.ResolveDataTable(categoryName, row, sharedContents, messages);
                         // If a table title cannot be parsed, currentTable becomes null and the
@@ -168,9 +165,9 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
                 }
             }
 
-            // 解决最后一个表和其他表的外键关系
-            if (currentTable != null)
-                this.ResolveDataRelations(dictionary, currentTable, messages);
+            // 解析数据表之间的外键关系：所有表都已读入，外键可指向后面的表
+            foreach (StiDataTableSource table in dictionary.DataSources)
+                this.ResolveDataRelations(dictionary, table, messages);
             return dictionary;
         }
 
@@ -214,10 +211,10 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
             bool isValid = true;
             // Cells are taken by their position among the row's cell elements, so index 1 is the
             // second element present, not necessarily column B. Indices 1 to 3 must hold code,
-            // caption and data type.
+            // caption and data type; a position past the last element reads as an empty cell.
             for (int i = 1; i <= 3; ++i)
             {
-                if (cells[i].CellValue == null)
+                if (cells.ElementAtOrDefault(i)?.CellValue == null)
                 {
                     messages.Add(string.Format("第{0}行{1}为空！", row.RowIndex.Value, this._columnNameMaps[i]));
                     isValid = false;
@@ -230,7 +227,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
             var column = new StiDataColumn();
             // The sixth cell decides nullability. The value "是" selects the plain type from
             // _typeMaps, and any other value, including an empty cell, selects the nullable type.
-            bool isRequired = this.GetCellValue(cells[5], sharedContents) != "是";
+            bool isRequired = this.GetCellValue(cells.ElementAtOrDefault(5), sharedContents) != "是";
             column.Name = this.GetCellValue(cells[1], sharedContents);
             column.Alias = this.GetCellValue(cells[2], sharedContents);
             var dataTypeName = this.GetCellValue(cells[3], sharedContents);
@@ -254,7 +251,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
             }
             // Shared-string cells store an index into the shared string table, and other cells
             // store their value inline.
-            if (cell.DataType.Value == CellValues.SharedString)
+            if (cell.DataType != null && cell.DataType.Value == CellValues.SharedString)
             {
                 int rowIndex = Convert.ToInt32(cell.CellValue.InnerText);
                 return sharedContents[rowIndex].InnerText.Trim();

@@ -119,8 +119,8 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
             }
 
             object _lock = new object();
-            // Only the last failure assigned here is rethrown; other failures of parallel queries
-            // can overwrite it.
+            // Only the last failure or cancellation assigned here is rethrown; other failures of
+            // parallel queries can overwrite it.
             Exception exception = null;
             var options = new ParallelOptions() { CancellationToken = CancellationToken.None, TaskScheduler = TaskScheduler.Default };
             Parallel.ForEach(validRequestTableNames, options,  (tableName, state) =>
@@ -131,8 +131,9 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
                          parameters,
                          result.Tables[tableName]);
                 }
-                catch (OperationCanceledException)
-                {                    
+                catch (OperationCanceledException e)
+                {
+                    exception = e;
                     state.Stop();
                 }
                 catch (Exception e)

@@ -94,8 +94,8 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
 
         public void Update(ReportDefinitionGroup definition)
         {
-            // Reserved names are rejected here for root groups regardless of role, unlike in Add.
-            if (!definition.ParentId.HasValue)
+            // As in Add, only the 财务 role may keep a root group named 表脚 or 表眉.
+            if (MarsAppEnvironment.Role != Role.财务 && !definition.ParentId.HasValue)
             {
                 if (definition.DisplayName == "表脚" || definition.DisplayName == "表眉")
                 {

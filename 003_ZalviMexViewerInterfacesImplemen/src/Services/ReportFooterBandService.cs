@@ -38,21 +38,25 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
             {
                 string fileName = System.IO.Path.Combine(AppEnvironment.WorkPath, "ReportTemplates", rd.TemplatePath);
                 var stiReport = new FutureStiReport();
-                stiReport.Load(fileName);
-                var texts = new List<StiText>();
-                // Only the first page footer band is used; the break stops any further bands from
-                // adding texts or a duplicate key.
-                var ptBands = stiReport.GetComponents().OfType<StiPageFooterBand>();
-                foreach (var hb in ptBands)
+                try
                 {
-                    texts.AddRange(hb.GetComponents().OfType<StiText>());
-                    textsDict.Add(rd.Id.ToString(), new KeyValuePair<string, List<StiText>>(
-                        stiReport.ReportAlias, texts));
-                    break;
+                    stiReport.Load(fileName);
+                    var texts = new List<StiText>();
+                    // Only the first page footer band is used; the break stops any further bands from
+                    // adding texts or a duplicate key.
+                    var ptBands = stiReport.GetComponents().OfType<StiPageFooterBand>();
+                    foreach (var hb in ptBands)
+                    {
+                        texts.AddRange(hb.GetComponents().OfType<StiText>());
+                        textsDict.Add(rd.Id.ToString(), new KeyValuePair<string, List<StiText>>(
+                            stiReport.ReportAlias, texts));
+                        break;
+                    }
                 }
-                // Disposed only on the normal path; a load failure throws out of the loop before
-                // this point.
-                stiReport.Dispose();
+                finally
+                {
+                    stiReport.Dispose();
+                }
             }
             return textsDict;
         }

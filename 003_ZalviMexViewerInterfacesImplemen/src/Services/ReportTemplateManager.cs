@@ -178,7 +178,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
             if (!string.IsNullOrEmpty(inputModel.ImportTemlatePath))
             {
                 //获取新模板内容
-                content = (ContentGenerator.GenerateFromTemplate(rd.Name, inputModel.ImportTemlatePath)
+                content = (ContentGenerator.GenerateFromTemplate(inputModel.Definition.Name, inputModel.ImportTemlatePath)
                                                                         as ZalviMexDesignTemplate).SaveToString();
             }
             else

@@ -64,19 +64,25 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
             {
                 string fileName = System.IO.Path.Combine(AppEnvironment.WorkPath, "ReportTemplates", rd.TemplatePath);
                 var stiReport = new FutureStiReport();
-                stiReport.Load(fileName);
-                var texts = new List<StiText>();
-                var ptBands = stiReport.GetComponents().OfType<StiPageHeaderBand>();
-                // The break keeps only the first header band and prevents a duplicate-key
-                // exception.
-                foreach (var hb in ptBands)
+                try
                 {
-                    texts.AddRange(hb.GetComponents().OfType<StiText>());
-                    textsDict.Add(rd.Id.ToString(), new KeyValuePair<string, List<StiText>>(
-                                                        stiReport.ReportAlias, texts));
-                    break;
+                    stiReport.Load(fileName);
+                    var texts = new List<StiText>();
+                    var ptBands = stiReport.GetComponents().OfType<StiPageHeaderBand>();
+                    // The break keeps only the first header band and prevents a duplicate-key
+                    // exception.
+                    foreach (var hb in ptBands)
+                    {
+                        texts.AddRange(hb.GetComponents().OfType<StiText>());
+                        textsDict.Add(rd.Id.ToString(), new KeyValuePair<string, List<StiText>>(
+                                                            stiReport.ReportAlias, texts));
+                        break;
+                    }
                 }
-                stiReport.Dispose();
+                finally
+                {
+                    stiReport.Dispose();
+                }
             }
             return textsDict;
         }
