@@ -189,8 +189,7 @@ namespace ZalviMex.Infrastructure.Helpers
             {
                 // LongRunning keeps file writes off the regular thread-pool workers.
                 // Unwrap waits for DoLog's own task too, so a failed write reaches the catch below.
-                Task backgroundCacheTask = Task.Factory.StartNew(DoLog, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default).Unwrap();
-                await backgroundCacheTask;
+                await Task.Factory.StartNew(DoLog, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default).Unwrap();
             }
             catch (Exception ex)
             {

@@ -95,7 +95,6 @@ namespace ZalviMex.Infrastructure.Helpers
         /// <returns></returns>
         public static bool IsDirUsing(this string path)
         {
-            bool b = false;
             // Collects every file in the tree, subfolders included; throws if the path does not
             // exist.
             var files = new DirectoryInfo(path).GetAllFiles(new List<string>());
@@ -103,11 +102,10 @@ namespace ZalviMex.Infrastructure.Helpers
             {
                 if (item.isUsing())
                 {
-                    b = true;
-                    return b;
+                    return true;
                 }
             }
-            return b;
+            return false;
         }
 
         /// <summary>

@@ -300,7 +300,7 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
                         // Tag holds the width saved when the column was last unticked, so
                         // re-ticking restores it; with no saved width it falls back to Width times
                         // Cent, and a Cent of 0 counts as 1 (Width 120, Cent 0.5 gives 60).
-                        widthCell.Value = widthCell.Tag == null ? (object)width : widthCell.Tag;
+                        widthCell.Value = widthCell.Tag == null ? width : widthCell.Tag;
                         widthCell.ReadOnly = false;
                         setting.WidthSet = Convert.ToDouble(widthCell.Value);
                     }
@@ -547,7 +547,6 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
         /// </summary>
         internal static List<OutlookGridRow> ToTreeGridRows(this ReportTableSetting report, KryptonOutlookGrid grid)
         {
-            List<OutlookGridRow> list = new List<OutlookGridRow>();
             // ToDictionary throws if two columns share a Name, since names are also the keys that
             // link a child to its parent.
             var childColumnDics = report.Columns.ToDictionary(
@@ -564,15 +563,14 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
                 }
             }
             // 获取最上层的父级 作为最终 添加
-            list = childColumnDics.Where(d => string.IsNullOrEmpty(d.Value.ColumnSetting.ParentName))
+            var list = childColumnDics.Where(d => string.IsNullOrEmpty(d.Value.ColumnSetting.ParentName))
                 .Select(d => d.Value)
                 .ToList<OutlookGridRow>();
             // 使所有的 TreeText 强制显示为 树状
             var textCol = grid.Columns["Alias"].Index;
-            var treeColumns = childColumnDics.Values;
-            foreach (var cols in treeColumns)
+            foreach (var row in childColumnDics.Values)
             {
-                ((cols.Cells[textCol] as KryptonDataGridViewTreeTextCell)).UpdateStyle();
+                (row.Cells[textCol] as KryptonDataGridViewTreeTextCell).UpdateStyle();
             }
             return list;
         }
@@ -584,24 +582,23 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
             var property = TypeDescriptor.GetProperties(setting)[propertyName];
             if (property == null) return null;
 
-            var cell = setting;
-            if (property.Name == nameof(cell.DecimalPlaces))
+            if (property.Name == nameof(setting.DecimalPlaces))
             {
                 // A non-numeric column shows a blank decimal-places cell, whatever value is
                 // stored.
-                if (cell.IsNumber == false) return null;
+                if (setting.IsNumber == false) return null;
 
                 return Constants.DecimalPlacesZhStrMap[(DecimalPlaces)property.GetValue(setting)];
             }
 
-            if (property.Name == nameof(cell.HorAlignment))
+            if (property.Name == nameof(setting.HorAlignment))
             {
                 return Constants.HorAlignmentZhStrMap[(FutureHorizontalAlignment)property.GetValue(setting)];
             }
 
-            if (property.Name == nameof(cell.IsNumber))
+            if (property.Name == nameof(setting.IsNumber))
             {
-                if (cell.IsNumber == false) return "否";
+                if (setting.IsNumber == false) return "否";
 
                 return "是";
             }

@@ -197,8 +197,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Repositories
         /// </summary>
         public void SaveItems(List<T> objs)
         {
-            string path = string.Empty;
-            path = System.IO.Path.Combine(AppEnvironment.WorkPath, FileName);
+            string path = System.IO.Path.Combine(AppEnvironment.WorkPath, FileName);
             _items = objs;
             FileResolver.Save(path, objs);
             _items = Resolve();

@@ -50,7 +50,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Repositories
             // goes unobserved here.
             if (needCache)
             {
-                var task2 = CacheService.CacheAsync(dataSourceName, filterId, parameters, stream).ConfigureAwait(false);
+                CacheService.CacheAsync(dataSourceName, filterId, parameters, stream).ConfigureAwait(false);
             }
         }
 
@@ -73,7 +73,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Repositories
             stream.Dispose();
             if (needCache)
             {
-                var task2 = CacheService.CacheAsync(dataSourceName, cacheFilterId, parameters, stream).ConfigureAwait(false);
+                CacheService.CacheAsync(dataSourceName, cacheFilterId, parameters, stream).ConfigureAwait(false);
             }
         }
 

@@ -118,7 +118,6 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
                 return result;
             }
 
-            object _lock = new object();
             // Only the last failure or cancellation assigned here is rethrown; other failures of
             // parallel queries can overwrite it.
             Exception exception = null;

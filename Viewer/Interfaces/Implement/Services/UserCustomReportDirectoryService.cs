@@ -28,7 +28,6 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
         public void Set(IEnumerable<UserCustomReportDirectory> value)
         {
             FileResolver.Save(FilePath, value.ToList());
-            var userCustomReportDirectory = FilePath;
         }
 
         /// <summary>
