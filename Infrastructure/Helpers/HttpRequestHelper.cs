@@ -54,19 +54,19 @@ namespace ZalviMex.Infrastructure.Helpers
         public static async Task<MemoryStream> Post(string url, object body)
         {
             Stream sr = null;
-            MemoryStream fs;
+            MemoryStream result;
             try
             {
                 var response = await CreatePostRequest(url, body).GetResponseAsync().ConfigureAwait(false);
-                fs = new MemoryStream();
+                result = new MemoryStream();
                 sr = response.GetResponseStream();
 
                 // The whole response is buffered so the network stream can be closed here.
-                await sr.CopyToAsync(fs);
-                fs.Seek(0, SeekOrigin.Begin);
+                await sr.CopyToAsync(result);
+                result.Seek(0, SeekOrigin.Begin);
                 // Logging copies the buffer with ToArray, so it does not depend on the stream
                 // position the caller reaches.
-                LogResponseAsync(url, fs);
+                LogResponseAsync(url, result);
             }
             finally
             {
@@ -76,22 +76,22 @@ namespace ZalviMex.Infrastructure.Helpers
                 }
             }
 
-            return fs;
+            return result;
         }
 
         public static async Task<MemoryStream> Get(String url)
         {
             Stream sr = null;
-            MemoryStream fs;
+            MemoryStream result;
             try
             {
                 var response = await CreateGetRequest(url).GetResponseAsync().ConfigureAwait(false);
-                fs = new MemoryStream();
+                result = new MemoryStream();
                 sr = response.GetResponseStream();
 
-                await sr.CopyToAsync(fs);
-                fs.Seek(0, SeekOrigin.Begin);
-                LogResponseAsync(url, fs);
+                await sr.CopyToAsync(result);
+                result.Seek(0, SeekOrigin.Begin);
+                LogResponseAsync(url, result);
             }
             finally
             {
@@ -100,7 +100,7 @@ namespace ZalviMex.Infrastructure.Helpers
                     sr.Close();
                 }
             }
-            return fs;
+            return result;
         }
 
         private static T ResolveResult<T>(Stream s) where T : class, new()

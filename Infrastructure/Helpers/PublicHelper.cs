@@ -123,22 +123,22 @@ namespace ZalviMex.Infrastructure.Helpers
         public static void SaveDir(this string path)
         {
             //设置此次默认目录为指定地址
-            string str = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + "\\未来报表";
+            string defaultDir = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + "\\未来报表";
             // Ensures the dialog's default start folder exists, so it can be preselected.
-            if (!Directory.Exists(str))
+            if (!Directory.Exists(defaultDir))
             {
-                Directory.CreateDirectory(str);
+                Directory.CreateDirectory(defaultDir);
             }
-            using (var dia = new FolderBrowserDialog())
+            using (var dialog = new FolderBrowserDialog())
             {
-                dia.SelectedPath = str;
+                dialog.SelectedPath = defaultDir;
 
-                if (dia.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return;
                 }
                 // The export keeps the source folder's own name inside the chosen parent.
-                string newPath = Path.Combine(dia.SelectedPath, Path.GetFileName(path));
+                string newPath = Path.Combine(dialog.SelectedPath, Path.GetFileName(path));
                 if (Directory.Exists(newPath))
                 {
                     var folderName = Path.GetFileName(newPath);
@@ -160,7 +160,7 @@ namespace ZalviMex.Infrastructure.Helpers
                         newPath.DelDirectory();
                         CopyDir(path, newPath);
                         MessageBox.Show("导出成功");
-                        System.Diagnostics.Process.Start("explorer.exe", dia.SelectedPath);
+                        System.Diagnostics.Process.Start("explorer.exe", dialog.SelectedPath);
                     }
                     else
                     {
@@ -172,7 +172,7 @@ namespace ZalviMex.Infrastructure.Helpers
                 {
                     CopyDir(path, newPath);
                     MessageBox.Show("导出成功");
-                    System.Diagnostics.Process.Start("explorer.exe", dia.SelectedPath);
+                    System.Diagnostics.Process.Start("explorer.exe", dialog.SelectedPath);
                 }
             }
 
@@ -197,11 +197,11 @@ namespace ZalviMex.Infrastructure.Helpers
             }
 
             string[] dirs = Directory.GetDirectories(fromDir);
-            foreach (string dird in dirs)
+            foreach (string fromSubDir in dirs)
             {
-                string name = Path.GetFileName(dird);
-                string dir = Path.Combine(toDir, name);
-                CopyDir(dird, dir);
+                string name = Path.GetFileName(fromSubDir);
+                string toSubDir = Path.Combine(toDir, name);
+                CopyDir(fromSubDir, toSubDir);
             }
 
             string[] files = Directory.GetFiles(fromDir);

@@ -165,12 +165,12 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
                 };
 
             // 需要事先填充必要属性
-            var mapNumber = this._columnIsNumber as KryptonDataGridViewComboBoxColumn;
-            mapNumber.Items.AddRange("是", "否");
-            var mapDecimal = this._columnDecimalPlaces as KryptonDataGridViewComboBoxColumn;
+            var numberCol = this._columnIsNumber as KryptonDataGridViewComboBoxColumn;
+            numberCol.Items.AddRange("是", "否");
+            var decimalCol = this._columnDecimalPlaces as KryptonDataGridViewComboBoxColumn;
             // The combo items are the keys of the same maps that the write-back uses, so every
             // choice the user can pick converts back to a value.
-            mapDecimal.Items.AddRange(_strDecimalPlacesMap.Keys.ToArray());
+            decimalCol.Items.AddRange(_strDecimalPlacesMap.Keys.ToArray());
             var alignCol = this._columnAlign as KryptonDataGridViewComboBoxColumn;
             alignCol.Items.AddRange(_strHorAlignmentMap.Keys.ToArray());
 
@@ -179,11 +179,11 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
         /// <summary>
         /// 加载指定数据
         /// </summary>
-        private void LoadData(ReportTableSetting _report)
+        private void LoadData(ReportTableSetting setting)
         {
             this.futureTreeGridView1.SuspendLayout();
             this.futureTreeGridView1.ClearInternalRows();
-            var rows = _report.ToTreeGridRows(this.futureTreeGridView1);
+            var rows = setting.ToTreeGridRows(this.futureTreeGridView1);
             this.futureTreeGridView1.ResumeLayout();
             this.futureTreeGridView1.AssignRows(rows);
             this.futureTreeGridView1.Fill();
@@ -212,9 +212,9 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
 
             // 选中的行会编辑这些列： 备注、小数位之类的
             // 其中小数位列，则需要根据  选中的ROW 判断 字段是否是为数值类型
-            var rr = row as ReportColumnGridRow;
+            var columnRow = row as ReportColumnGridRow;
 
-            var item = rr.ColumnSetting;// 获取数据
+            var item = columnRow.ColumnSetting;// 获取数据
             // Decimal places mean something only for a numeric column, so editing them is refused
             // while IsNumber is false.
             if (gridColumn.Name == "DecimalPlaces" && !item.IsNumber)
@@ -250,11 +250,11 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
             if (dataGridViewColumn.Name == "Enable" && row != null)
             {
                 // 复选框
-                var ischeck = (Boolean)cell.Value;
+                var isChecked = (Boolean)cell.Value;
                 // 子列的 复选框 也需要修改
                 for (int i = 0; i < row.Nodes.Count; i++)
                 {
-                    row.Nodes[i].Cells[e.ColumnIndex].Value = ischeck;
+                    row.Nodes[i].Cells[e.ColumnIndex].Value = isChecked;
                 }
             }
         }
@@ -284,7 +284,7 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
             if (dataGridViewColumn.Name == "Enable" && row != null)
             {
                 // 复选框
-                var ischeck = (Boolean)cell.Value;
+                var isChecked = (Boolean)cell.Value;
 
                 var widthCell = row.Cells[_colWidthPercent.Index];
                 var setting = (dataGridViewRow as ReportColumnGridRow)?.ColumnSetting;
@@ -293,7 +293,7 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
                 // ColumnSetting.
                 if (!setting.HasChild)
                 {
-                    if (ischeck && setting != null)
+                    if (isChecked && setting != null)
                     {
                         // 选中时恢复之前的列宽，否则按比例计算
                         var width = setting.Width * (_reportSetting.Cent == 0 ? 1 : _reportSetting.Cent);
@@ -320,7 +320,7 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
                 {
                     for (int i = 0; i < row.Nodes.Count; i++)
                     {
-                        row.Nodes[i].Cells[e.ColumnIndex].Value = ischeck;
+                        row.Nodes[i].Cells[e.ColumnIndex].Value = isChecked;
                     }
                 }
 
@@ -332,20 +332,20 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
                 childNeedChange = true;
             }
 
-            var r = (dataGridViewRow as ReportColumnGridRow)?.ColumnSetting;//输出数据行，把对应数据写入到PrintModel
-            if (r == null)
+            var columnSetting = (dataGridViewRow as ReportColumnGridRow)?.ColumnSetting;//输出数据行，把对应数据写入到PrintModel
+            if (columnSetting == null)
             {
                 return;
             }
 
-            _cellWriteMap[columnKey](r, cell.Value);
+            _cellWriteMap[columnKey](columnSetting, cell.Value);
 
             if (dataGridViewColumn.Name == "IsNumber")
             {
                 // Switching a column to numeric fills in a default decimal-places text, and
                 // switching it off clears that text; this assignment raises CellValueChanged again
                 // and writes the change through the map.
-                dataGridViewRow.Cells[_columnDecimalPlaces.Index].Value = r.IsNumber ? "两位小数" : null;
+                dataGridViewRow.Cells[_columnDecimalPlaces.Index].Value = columnSetting.IsNumber ? "两位小数" : null;
             }
         }
 
@@ -356,8 +356,8 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
                 return;
             }
 
-            var sca = 0;
-            var sno = 0;
+            var checkedCount = 0;
+            var uncheckedCount = 0;
 
             for (var i = 0; i < row.ParentNode.Nodes.Count; i++)
             {
@@ -365,23 +365,23 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
                 // null value or other text throws here.
                 if (Boolean.Parse(row.ParentNode.Nodes[i].Cells[index].Value.ToString()))
                 {
-                    sca++;
+                    checkedCount++;
                 }
                 else
                 {
-                    sno++;
+                    uncheckedCount++;
                 }
             }
 
             // A parent stays ticked while at least one child is ticked, and is unticked only when
             // every child is unticked.
-            if (sca > 0)
+            if (checkedCount > 0)
             {
                 row.ParentNode.Cells[index].Value = true;
                 return;
             }
 
-            if (sno == row.ParentNode.Nodes.Count)
+            if (uncheckedCount == row.ParentNode.Nodes.Count)
             {
                 row.ParentNode.Cells[index].Value = false;
             }
@@ -616,8 +616,8 @@ namespace ZalviMex.SharedUI.Winform.Controls.TableSetting
             this.ColumnSetting = setting;
             // Each cell value is looked up by the grid column's Name as a property of the setting,
             // so the column names have to match the ColumnSetting property names.
-            var array = grid.Columns.OfType<DataGridViewColumn>().Select(r => setting.GetValue(r.Name)).ToArray();
-            this.CreateCells(grid, array);
+            var values = grid.Columns.OfType<DataGridViewColumn>().Select(r => setting.GetValue(r.Name)).ToArray();
+            this.CreateCells(grid, values);
         }
 
         public ColumnSetting ColumnSetting

@@ -9,13 +9,13 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Helpers
         {
             var parameterSum = 0;
 
-            foreach (var canonicalObj in parameters)
+            foreach (var parameter in parameters)
             {
                 // The total is the same whatever the order of the parameters, and the modulo keeps
                 // it at or below int.MaxValue. Different parameter sets can still produce the same
                 // total and share a key, and the result depends on how DataParameter defines
                 // GetHashCode.
-                parameterSum = (parameterSum + canonicalObj.GetHashCode()) % int.MaxValue;
+                parameterSum = (parameterSum + parameter.GetHashCode()) % int.MaxValue;
             }
             return string.Format("{0}.{1}.{2}", dataSourceName, filterId, parameterSum);
         }

@@ -51,12 +51,12 @@ namespace ZalviMex.Viewer.Interfaces.Implement.InfrustractureServices
                 var bytes = content.ToArray();
                 // Items evicted from memory to make room are handed back in RemovedItems and
                 // written to disk below, so evicted data is moved rather than lost.
-                var sCResult = this.CacheToSmallData(key, bytes);
-                if (sCResult.IsCached)
+                var smallDataResult = this.CacheToSmallData(key, bytes);
+                if (smallDataResult.IsCached)
                 {
-                    if (sCResult.RemovedItems.Count > 0)
+                    if (smallDataResult.RemovedItems.Count > 0)
                     {
-                        foreach (var item in sCResult.RemovedItems)
+                        foreach (var item in smallDataResult.RemovedItems)
                         {
                             await CacheToFile(item.Key, item.Content).ConfigureAwait(false);
                         }

@@ -49,8 +49,8 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
 
             // The id counter and the map of open parent ids are reset on every call, so each
             // generated file numbers its rows from 1.
-            CURRENT_ID = 1;
-            PARENT_IDS = new Dictionary<string, int>();
+            _currentId = 1;
+            _parentIds = new Dictionary<string, int>();
             // The root table gets exactly one row; every table that has an Id column gives each of
             // its rows 4 rows in each direct child table.
             GenerateForTable(schema, table_root, data, 1);
@@ -187,12 +187,12 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
         }
 
 
-        int CURRENT_ID = 1;
+        int _currentId = 1;
         /// <summary>
         /// Key: 父表 Id
         /// Value：实际生成的 Id
         /// </summary>
-        Dictionary<string, int> PARENT_IDS = null;
+        Dictionary<string, int> _parentIds = null;
 
         /// <summary>
         /// 产生某一个 Table 的数据
@@ -208,11 +208,11 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
 
                 if (table.Columns.Contains("Id"))
                 {
-                    row["Id"] = CURRENT_ID;
+                    row["Id"] = _currentId;
                     // Add throws on a duplicate key, so a table that appears again below itself in
                     // the relation tree would fail here.
-                    PARENT_IDS.Add(masterKeyName, CURRENT_ID);
-                    CURRENT_ID++;
+                    _parentIds.Add(masterKeyName, _currentId);
+                    _currentId++;
 
                     var childTables = GetChildTables(schema, table.TableName);
                     foreach (var childTable in childTables)
@@ -222,7 +222,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
                     }
                     // Removed after the children are generated, so the key exists only while the
                     // subtree of this row is built.
-                    PARENT_IDS.Remove(masterKeyName);
+                    _parentIds.Remove(masterKeyName);
                 }
 
                 // A parent row is added after its children, so child rows come first in each
@@ -275,25 +275,25 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
                 // GenerateForTable.
                 if (column.ColumnName.EndsWith("Id"))
                 {
-                    if (column.ColumnName != "Id" && PARENT_IDS.ContainsKey(column.ColumnName))
+                    if (column.ColumnName != "Id" && _parentIds.ContainsKey(column.ColumnName))
                     {
                         //这种情况是实际上用到了 Id 列的，如：分仓出库的 KHID
-                        row[column] = PARENT_IDS[column.ColumnName];
+                        row[column] = _parentIds[column.ColumnName];
                     }
                 }
                 else
                 {
                     var data = RandomDataGenerator.Create(column.DataType);
-                    var cln = column.ColumnName.ToLowerInvariant();
+                    var lowerName = column.ColumnName.ToLowerInvariant();
                     if (column.DataType == typeof(string))
                     {
-                        if (cln.EndsWith("bh") || cln.EndsWith("xh") || cln.EndsWith("bm"))
+                        if (lowerName.EndsWith("bh") || lowerName.EndsWith("xh") || lowerName.EndsWith("bm"))
                         {
                             // Columns ending in bh, xh or bm are cut to 12 characters and columns
                             // ending in dw to 8. The source is always 50 characters long.
                             data = data.ToString().Substring(0, Math.Min(12, data.ToString().Length));
                         }
-                        else if (cln.EndsWith("dw"))
+                        else if (lowerName.EndsWith("dw"))
                         {
                             data = data.ToString().Substring(0, Math.Min(8, data.ToString().Length));
                         }

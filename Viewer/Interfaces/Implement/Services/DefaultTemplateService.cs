@@ -52,8 +52,8 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
 
         public static void SetComponentStyle(StiComponent component)
         {
-            var report = component as IFutureComponent;
-            if (report == null || !report.ApplyDefaultTemplateStyle)
+            var futureComponent = component as IFutureComponent;
+            if (futureComponent == null || !futureComponent.ApplyDefaultTemplateStyle)
             {
                 return;
             }
@@ -147,16 +147,16 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
 
         public void Set(IReportDesignTemplate template)
         {
-            var NewTemplate = template as ZalviMexDesignTemplate;
-            if (NewTemplate == null)
+            var newTemplate = template as ZalviMexDesignTemplate;
+            if (newTemplate == null)
             {
                 throw new System.Exception("请传入FutureBaseStiReport的实例");
             }
 
-            _template = NewTemplate.Clone() as ZalviMexDesignTemplate;
+            _template = newTemplate.Clone() as ZalviMexDesignTemplate;
             // Unhandle modifies the caller's object itself before it is saved.
-            TemplateHandler.Unhandle(NewTemplate);
-            NewTemplate.Save(TemplatePath);
+            TemplateHandler.Unhandle(newTemplate);
+            newTemplate.Save(TemplatePath);
 
             _componentStyles = null;
         }
@@ -193,15 +193,15 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
 
             // Only the first page of the template supplies the settings, and they are applied to
             // every page of the report.
-            var template = Template.Pages[0];
+            var templatePage = Template.Pages[0];
             foreach (StiPage page in report.Pages)
             {
                 // Watermark and margins are cloned so report pages do not share objects with the
                 // cached template.
-                page.Watermark = template.Watermark.Clone() as StiWatermark;
-                page.Orientation = template.Orientation;
-                page.Margins = template.Margins.Clone() as StiMargins;
-                page.PaperSize = template.PaperSize;
+                page.Watermark = templatePage.Watermark.Clone() as StiWatermark;
+                page.Orientation = templatePage.Orientation;
+                page.Margins = templatePage.Margins.Clone() as StiMargins;
+                page.PaperSize = templatePage.PaperSize;
             }
         }
         #endregion

@@ -32,7 +32,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
         /// <summary>
         /// 外键字段正则表达式
         /// </summary>
-        private readonly Regex _foriegnKeyRegex = new Regex(@"^([a-zA-z0-9_]+)Id$",
+        private readonly Regex _foreignKeyRegex = new Regex(@"^([a-zA-z0-9_]+)Id$",
             RegexOptions.Compiled |
             RegexOptions.Singleline |
             RegexOptions.IgnorePatternWhitespace);
@@ -173,9 +173,9 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
 
         private string ResolveCategory(Row row, OpenXmlElementList sharedContents, List<string> messages)
         {
-            int rowIndex = Convert.ToInt32(row.Descendants<Cell>().First().CellValue.InnerText);
-            string cateogryName = sharedContents[rowIndex].InnerText.Trim();
-            var match = this._categoryNameRegex.Match(cateogryName);
+            int stringIndex = Convert.ToInt32(row.Descendants<Cell>().First().CellValue.InnerText);
+            string categoryName = sharedContents[stringIndex].InnerText.Trim();
+            var match = this._categoryNameRegex.Match(categoryName);
             if (match.Success)
             {
                 return match.Groups[1].Value;
@@ -188,8 +188,8 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
 
         private StiDataTableSource ResolveDataTable(string categoryName, Row row, OpenXmlElementList sharedContents, List<string> messages)
         {
-            int rowIndex = Convert.ToInt32(row.Descendants<Cell>().First().CellValue.InnerText);
-            string tableName = sharedContents[rowIndex].InnerText.Trim();
+            int stringIndex = Convert.ToInt32(row.Descendants<Cell>().First().CellValue.InnerText);
+            string tableName = sharedContents[stringIndex].InnerText.Trim();
             var match = this._tableNameRegex.Match(tableName);
             if (!match.Success)
             {
@@ -253,8 +253,8 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
             // store their value inline.
             if (cell.DataType != null && cell.DataType.Value == CellValues.SharedString)
             {
-                int rowIndex = Convert.ToInt32(cell.CellValue.InnerText);
-                return sharedContents[rowIndex].InnerText.Trim();
+                int stringIndex = Convert.ToInt32(cell.CellValue.InnerText);
+                return sharedContents[stringIndex].InnerText.Trim();
             }
             return cell.CellValue.InnerText;
         }
@@ -321,7 +321,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
 
         private StiDataRelation ResolveOuterRelation(StiDataTableSource table, StiDataColumn column, Dictionary<string, StiDataTableSource> tableMaps, List<string> messages)
         {
-            var match = this._foriegnKeyRegex.Match(column.Name);
+            var match = this._foreignKeyRegex.Match(column.Name);
             if (!match.Success)
             {
                 return null;

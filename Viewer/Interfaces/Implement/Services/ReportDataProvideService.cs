@@ -26,7 +26,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
             IEnumerable<DataParameter> parameters, DataSet schema, CancellationToken cancellationToken)
         {
             //获取数据集分组
-            var result = ReadSchem(schema);
+            var result = ReadSchema(schema);
 
             // Each table name in the schema copy is a data source that can be queried; names
             // passed in but absent from the schema are dropped by the intersection below.
@@ -94,7 +94,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
         public async Task<DataSet> GetReportDataAsync(string dataSourceName, string filterId, string script,
             IEnumerable<DataParameter> parameters, DataSet schema)
         {
-            var dataSet = ReadSchem(schema);
+            var dataSet = ReadSchema(schema);
 
             await ReportDataRepository.QueryAsync(dataSourceName, filterId, script, parameters,
                  dataSet).ConfigureAwait(false);
@@ -105,7 +105,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
         public DataSet GetReportDataSync(IEnumerable<string> dataSourceNames, string filterId, IEnumerable<DataParameter> parameters, DataSet schema)
         {
             //获取数据集分组
-            var result = ReadSchem(schema);
+            var result = ReadSchema(schema);
 
             var enumerableTableNames = result.Tables.OfType<DataTable>().Select(r => r.TableName);
 
@@ -152,7 +152,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
 
         public DataSet GetReportDataSync(string dataSourceName, string filterId, string script, IEnumerable<DataParameter> parameters, DataSet schema)
         {
-            var dataSet = ReadSchem(schema);
+            var dataSet = ReadSchema(schema);
             ReportDataRepository.QuerySync(dataSourceName, filterId, script, parameters, dataSet);
 
             return dataSet;
@@ -162,7 +162,7 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
         /// The schema is written to XML and read into a new DataSet, which copies table structure
         /// but no rows.
         /// </summary>
-        private DataSet ReadSchem(DataSet schema)
+        private DataSet ReadSchema(DataSet schema)
         {
             var dataSet = new DataSet();
             using (var ms = new MemoryStream())

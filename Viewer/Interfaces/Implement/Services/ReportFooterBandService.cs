@@ -44,10 +44,10 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
                     var texts = new List<StiText>();
                     // Only the first page footer band is used; the break stops any further bands from
                     // adding texts or a duplicate key.
-                    var ptBands = stiReport.GetComponents().OfType<StiPageFooterBand>();
-                    foreach (var hb in ptBands)
+                    var footerBands = stiReport.GetComponents().OfType<StiPageFooterBand>();
+                    foreach (var band in footerBands)
                     {
-                        texts.AddRange(hb.GetComponents().OfType<StiText>());
+                        texts.AddRange(band.GetComponents().OfType<StiText>());
                         textsDict.Add(rd.Id.ToString(), new KeyValuePair<string, List<StiText>>(
                             stiReport.ReportAlias, texts));
                         break;

@@ -105,9 +105,9 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
                 throw new ZalviMexException(string.Format("报表模板文件不存在：{0}！", path));
             }
             string content = string.Empty;
-            using (var t = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read)))
+            using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read)))
             {
-                content = await t.ReadToEndAsync();
+                content = await reader.ReadToEndAsync();
             }
             return content;
         }
@@ -124,9 +124,9 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
                 throw new ZalviMexException(string.Format("报表模板文件不存在：{0}！", path));
             }
             string content = string.Empty;
-            using (var t = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read)))
+            using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read)))
             {
-                content = t.ReadToEnd();
+                content = reader.ReadToEnd();
             }
             return content;
         }
@@ -149,9 +149,9 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
                 throw new ZalviMexException(string.Format("报表模板文件不存在：{0}！", fullPath));
             }
             string content = string.Empty;
-            using(var t=new StreamReader(new FileStream(fullPath,FileMode.Open,FileAccess.Read,FileShare.Read)))
+            using(var reader=new StreamReader(new FileStream(fullPath,FileMode.Open,FileAccess.Read,FileShare.Read)))
             {
-                content = t.ReadToEnd();
+                content = reader.ReadToEnd();
             }
             return content;
 

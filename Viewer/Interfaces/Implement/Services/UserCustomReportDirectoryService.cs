@@ -36,12 +36,12 @@ namespace ZalviMex.Viewer.Interfaces.Implement.Services
         /// </summary>
         public void Fix(HashSet<Guid> reportDefs)
         {
-            var d= Get();
-            foreach (var item in d)
+            var directories = Get();
+            foreach (var item in directories)
             {
                 item.ReportDefs = item.ReportDefs.Where(r => reportDefs.Contains(r)).ToList();
             }
-            Set(d);
+            Set(directories);
         }
     }
 }
